@@ -81,6 +81,8 @@ namespace PlannerModel
                 if (attachedConnections == null)
                 {
                     attachedConnections = new Utils.ImpObservableCollection<WireViewModel>();
+                    attachedConnections.ItemsAdded += attachedConnections_ItemsAdded;
+                    attachedConnections.ItemsRemoved += attachedConnections_ItemsRemoved;
                 }
 
                 return attachedConnections;
