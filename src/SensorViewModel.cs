@@ -301,8 +301,7 @@ namespace PlannerModel
             set
             {
                 polygonPoints = value;
-                // The raised name "Points" does not match this property's name.
-                OnPropertyChanged("Points");
+                OnPropertyChanged("PolygonPoints");
             }
         }
 
