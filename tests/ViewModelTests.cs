@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using PlannerModel;
 using Xunit;
 
 namespace PlannerModel.Tests
