@@ -434,8 +434,9 @@ namespace PlannerModel
                 int voxelAngle = 15 * 3;
                 Matrix m = Matrix.Identity;
                 Point center = new Point(x, y);
-                // Only the direction of this vector is used, after normalising.
-                Point dp = new Point(center.X, range);
+                // Base point range above the centre, so 0 degrees points up on screen, as in
+                // DiagramData; only the direction of this vector is used, after normalising.
+                Point dp = new Point(center.X, center.Y - range);
                 Vector v = dp - center;
                 v.Normalize();
                 m.Rotate(rotation - (spread / 2));
