@@ -29,7 +29,6 @@ namespace PlannerModel.Example
             plan.WallSegments.Add(door);
             plan.WallSegments.Add(new ConnectionViewModel(plan.Nodes[2], plan.Nodes[3], ConnectionViewModel.ConnectionType.Wall));
             plan.WallSegments.Add(new ConnectionViewModel(plan.Nodes[3], plan.Nodes[0], ConnectionViewModel.ConnectionType.Wall));
-            door.UpdateDoorPoints();
 
             // A magnetic contact on the top wall.
             ConnectionViewModel topWall = plan.WallSegments[0];

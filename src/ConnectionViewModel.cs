@@ -17,6 +17,7 @@ namespace PlannerModel
         /// </summary>
         public enum ConnectionType { IntrusionPath, IZ, Wall, Window, DoorSingle, DoorDouble, Opening };
         int segmentID;
+        static readonly Random random = new Random();
 
         string name = string.Empty;
         string description = string.Empty;
@@ -97,23 +98,23 @@ namespace PlannerModel
             // The suffix is minutes, seconds and tenths of a second. For example, 12:34:56.7 on a
             // Wall gives "Wall_34567".
             this.name = type.ToString() + "_" + DateTime.Now.ToString("mmssf");
-            // The connectors are assigned before Type. Their hotspot setters therefore run with
-            // the default type IntrusionPath and skip the door and IZ updates.
+            // The connectors are assigned before Type, so their hotspot setters skip the door and
+            // IZ updates. The source hotspot is set again once Type and the door angle are known.
             this.SourceConnector = node1.CombinedConnectors[0];
             this.DestConnector = node2.CombinedConnectors[0];
             this.Type = type;
             this.vertAngle = 90;
+            this.SourceConnectorHotspot = this.SourceConnector.Hotspot;
             // Adds back the 20 that NodeViewModel(Point) subtracts, so these are the clicked
             // points. A click at (100,50) stores the node at (80,30) and starts the segment at
             // (100,50).
             this.startingPoint = new Point(this.SourceConnector.ParentNode.X + 20, this.SourceConnector.ParentNode.Y + 20);
             this.endingPoint = new Point(this.DestConnector.ParentNode.X + 20, this.DestConnector.ParentNode.Y + 20);
 
-            // The seed is the source node's X, so nodes at the same X draw the same r.Next(). Only
-            // the time part tells those segments apart.
-            Random r = new Random((int)this.SourceConnector.ParentNode.X);
-            // HHmmssfff parses to at most 235959999. At 14:05:09.123 it gives 140509123.
-            segmentID = Int32.Parse(DateTime.Now.ToString("HHmmssfff")) + r.Next();
+            // One generator serves all segments, so segments made in the same millisecond draw
+            // different numbers. HHmmssfff parses to at most 235959999. At 14:05:09.123 it gives
+            // 140509123.
+            segmentID = Int32.Parse(DateTime.Now.ToString("HHmmssfff")) + random.Next();
         }
 
         public int SegmentID
