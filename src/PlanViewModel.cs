@@ -80,11 +80,15 @@ namespace PlannerModel
                 }
                 return wires;
             }
-            // A collection assigned here does not get the ItemsRemoved handler, which the getter
-            // adds only when it creates the collection.
+            // A collection assigned here gets the same ItemsRemoved handler as one the getter
+            // creates.
             set 
             {
                 wires = value;
+                if (this.wires != null)
+                {
+                    this.wires.ItemsRemoved += new EventHandler<CollectionItemsChangedEventArgs>(Wires_ItemsRemoved);
+                }
             }
         }
 
