@@ -13,6 +13,7 @@ namespace PlannerModel
         Point location;
         Point pairedNodeLocation; //only used for door nodes
         int nodeID;
+        static readonly Random random = new Random();
 
         public enum NodeType { WallNode, IzNode, IntrusionNode }
 
@@ -48,8 +49,7 @@ namespace PlannerModel
                 this.CombinedConnectors.Add(new ConnectorViewModel("Com1"));
 
             //figure out unique ID for this node using random number generator and time in milisecond
-            Random r = new Random((int)nodeLocation.X + (int)nodeLocation.Y);
-            nodeID = Int32.Parse(DateTime.Now.ToString("HHmmssfff")) + r.Next();
+            nodeID = Int32.Parse(DateTime.Now.ToString("HHmmssfff")) + random.Next();
 
         }
 

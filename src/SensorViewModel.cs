@@ -43,13 +43,12 @@ namespace PlannerModel
             if (elementConnectors == null)
                 ElementConnectors.Add(new ElementConnectorViewModel("Com1"));
 
-            // The seed comes from the truncated coordinates, so sensors at the same integer
-            // position draw the same random offset.
-            Random rnd = new Random((int)sensorLocation.X + (int)sensorLocation.Y);
-            // "HHmmssfff" can reach 235959999, which fits in an int; adding rnd.Next() can
+            // One generator serves all sensors, so sensors made in the same millisecond draw
+            // different numbers.
+            // "HHmmssfff" can reach 235959999, which fits in an int; adding random.Next() can
             // overflow and wrap to a negative value without an exception in the default unchecked
             // context.
-            this.sensorID = int.Parse(DateTime.Now.ToString("HHmmssfff")) + rnd.Next();
+            this.sensorID = int.Parse(DateTime.Now.ToString("HHmmssfff")) + random.Next();
         }
 
         
@@ -122,6 +121,7 @@ namespace PlannerModel
         int connectionsCapacity = 0;
        
         int sensorID;
+        static readonly Random random = new Random();
         public int SensorID {
             get { return sensorID; }
             set {
