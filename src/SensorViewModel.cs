@@ -348,8 +348,8 @@ namespace PlannerModel
                 // once, before any item is added.
                 if (elementConnectors == null) {
                     elementConnectors = new ImpObservableCollection<ElementConnectorViewModel>();
-                    elementConnectors.ItemsAdded += this.CombinedConnectors_ItemsAdded;
-                    elementConnectors.ItemsRemoved += this.CombinedConnectors_ItemsRemoved;
+                    elementConnectors.ItemsAdded += this.ElementConnectors_ItemsAdded;
+                    elementConnectors.ItemsRemoved += this.ElementConnectors_ItemsRemoved;
                 }
                 return elementConnectors;
             }
@@ -366,16 +366,16 @@ namespace PlannerModel
                 return wires;
             }
         }
-        void CombinedConnectors_ItemsAdded(object sender, CollectionItemsChangedEventArgs e){
-            foreach (ElementConnectorViewModel combinedConnector in e.Items) {
-                combinedConnector.ParentSensor = this;
-                combinedConnector.Type = ConnectorType.Combined;
+        void ElementConnectors_ItemsAdded(object sender, CollectionItemsChangedEventArgs e){
+            foreach (ElementConnectorViewModel connector in e.Items) {
+                connector.ParentSensor = this;
+                connector.Type = ConnectorType.Combined;
             }
         }
-        void CombinedConnectors_ItemsRemoved(object sender, CollectionItemsChangedEventArgs e) {
-            foreach (ElementConnectorViewModel combinedConnector in e.Items) {
-                combinedConnector.ParentSensor = null;
-                combinedConnector.Type = ConnectorType.Undefined;
+        void ElementConnectors_ItemsRemoved(object sender, CollectionItemsChangedEventArgs e) {
+            foreach (ElementConnectorViewModel connector in e.Items) {
+                connector.ParentSensor = null;
+                connector.Type = ConnectorType.Undefined;
             }
         }
         /// <summary>
@@ -383,47 +383,47 @@ namespace PlannerModel
         /// up (sin for x, minus cos for y) and angles growing clockwise.
         /// </summary>
         void CalculateDiagramPolygonPoints() {
-            double a = spread; // angle spread of beam
-            double dx, dy;
-            double xs = 0, ys = 0;
+            double arcSpread = spread; // angle spread of beam
+            double endX, endY;
+            double startX = 0, startY = 0;
 
             // A 360-degree arc would start and end at the same point, and a zero-length arc is not
             // drawn, so the spread is kept just under a full turn.
             if (spread >= 360) //beam is 360 degree
-                a = 359.9; //but stil beam is not "filled space"
+                arcSpread = 359.9; //but stil beam is not "filled space"
 
-            // Start edge at rotation - a/2; e.g. range 100, rotation 0, spread 20 gives (-17.4,
-            // -98.5).
-            xs = range * Math.Sin(((rotation - (a / 2)) * (Math.PI / 180)));
-            ys = -(range * Math.Cos(((rotation - (a / 2)) * (Math.PI / 180))));
+            // Start edge at rotation - arcSpread/2; e.g. range 100, rotation 0, spread 20 gives
+            // (-17.4, -98.5).
+            startX = range * Math.Sin(((rotation - (arcSpread / 2)) * (Math.PI / 180)));
+            startY = -(range * Math.Cos(((rotation - (arcSpread / 2)) * (Math.PI / 180))));
            
-            dx = range * Math.Sin(((a / 2 + rotation) * (Math.PI / 180)));
-            dy = -(range * Math.Cos((a / 2 + rotation) * (Math.PI / 180)));
+            endX = range * Math.Sin(((arcSpread / 2 + rotation) * (Math.PI / 180)));
+            endY = -(range * Math.Cos((arcSpread / 2 + rotation) * (Math.PI / 180)));
 
-            dx = Math.Round(dx, 1);
-            dy = Math.Round(dy, 1);
-            xs = Math.Round(xs, 1);
-            ys = Math.Round(ys, 1);
+            endX = Math.Round(endX, 1);
+            endY = Math.Round(endY, 1);
+            startX = Math.Round(startX, 1);
+            startY = Math.Round(startY, 1);
 
-            string xS = dx.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            string yS = dy.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            string xSs = xs.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            string ySs = ys.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            string R = range.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string endXText = endX.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string endYText = endY.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string startXText = startX.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string startYText = startY.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string radiusText = range.ToString(System.Globalization.CultureInfo.InvariantCulture);
             // Moves to the apex at the origin, draws a line to the start edge, arcs with radius
             // range, then closes back to the apex.
             string path1 = "M0,0 ";                         
-            string path2 = "L" + xSs + "," + ySs + " ";     
-            string path3 = "A" + R + "," + R + " ";
-            string R1 = rotation.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            string R21;
+            string path2 = "L" + startXText + "," + startYText + " ";     
+            string path3 = "A" + radiusText + "," + radiusText + " ";
+            string rotationText = rotation.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string largeArcFlag;
             // Large-arc flag is 1 from 180 degrees up, so arcs wider than half a circle take the
             // long way; sweep flag 1 draws the arc clockwise.
-            if (spread >= 180) { R21 = " 1"; } else { R21 = " 0"; }
-            string R3 = " 1 ";
-            string xEnd = xS + "," + yS + " ";
+            if (spread >= 180) { largeArcFlag = " 1"; } else { largeArcFlag = " 0"; }
+            string sweepFlag = " 1 ";
+            string endPointText = endXText + "," + endYText + " ";
             
-            DiagramData = path1 + path2 + path3 + R1 + R21 + R3 + xEnd + "z";
+            DiagramData = path1 + path2 + path3 + rotationText + largeArcFlag + sweepFlag + endPointText + "z";
             
             
             //Calculte PolygonPoints
@@ -431,7 +431,7 @@ namespace PlannerModel
             {
                 polygonPoints.Clear();
                 // 45 steps give 8-degree increments (360 / 45).
-                int voxelAngle = 15 * 3;
+                int stepCount = 45;
                 Matrix m = Matrix.Identity;
                 Point center = new Point(x, y);
                 // Base point range above the centre, so 0 degrees points up on screen, as in
@@ -442,7 +442,7 @@ namespace PlannerModel
                 m.Rotate(rotation - (spread / 2));
                 v *= m;
                 m = Matrix.Identity;
-                m.Rotate(360 / voxelAngle);                
+                m.Rotate(360 / stepCount);                
                
                 //origin
                 polygonPoints.Add(center);
@@ -450,7 +450,7 @@ namespace PlannerModel
                 // Rotation is applied before each point is added, so the first point is one
                 // 8-degree step past the start edge; e.g. spread 20 gives three points, at 8, 16
                 // and 24 degrees.
-                for (int i = 0; i < spread; i += 360 / voxelAngle)
+                for (int i = 0; i < spread; i += 360 / stepCount)
                 {
                     v *= m;                    
                     Point p = center + (range * v);
@@ -474,36 +474,35 @@ namespace PlannerModel
             //Set distance for sensor ray
             for (int j = 0; j < 12; j++) //12 x 30 = 360 rotate ray about sensor
             {
-                Point e1 = new Point();
-                bool iz_is_near = false;
+                Point rayEnd = new Point();
+                bool wallHit = false;
                 // Base ray direction is (0,-8), i.e. straight up on screen, before rotating.
                 var dir = s - new Point(s.X, s.Y + 8); //base direction of sensorRay = 0, but should be rotated relative to sensorRange
                 dir.Normalize();
                 Matrix m = Matrix.Identity;
                 m.Rotate(angle * j);
-                dir.Normalize();
                 dir *= m;
 
                 // Steps along the ray in 4-unit increments, so a wall is caught up to 4 units past
                 // the point where it is actually crossed.
-                for (int jj = 1; jj <= range; jj += 4)
+                for (int distance = 1; distance <= range; distance += 4)
                 {
-                    e1 = s + (jj * dir);
+                    rayEnd = s + (distance * dir);
                     
                     foreach (ConnectionViewModel conn in plan.WallSegments)
                     {
                         // IZ, Opening and IntrusionPath segments do not block the ray.
                         if (conn.Type == ConnectionViewModel.ConnectionType.IZ || conn.Type == ConnectionViewModel.ConnectionType.Opening || conn.Type == ConnectionViewModel.ConnectionType.IntrusionPath)
                             continue;
-                        if (GeometryIntersection.IntersectionOf(new Line(s, e1), new Line(conn.SourceConnectorHotspot, conn.DestConnectorHotspot)) == Intersection.Intersecting)
+                        if (GeometryIntersection.IntersectionOf(new Line(s, rayEnd), new Line(conn.SourceConnectorHotspot, conn.DestConnectorHotspot)) == Intersection.Intersecting)
                         { //store relativeCoordinates
-                            clippedCoords.Add(new Point(e1.X, e1.Y)); //broke loop                        
-                            iz_is_near = true;
+                            clippedCoords.Add(rayEnd); //broke loop                        
+                            wallHit = true;
                             break;
                         }
                     }
 
-                    if (iz_is_near)
+                    if (wallHit)
                     {
                         break;
                     }
@@ -512,8 +511,8 @@ namespace PlannerModel
                 // j and the ray is extended to range + 10.
                 if (clippedCoords.Count == j) //no obstruction detected
                 {
-                    e1 = s + (range + 10) * dir;
-                    clippedCoords.Add(new Point(e1.X, e1.Y));
+                    rayEnd = s + (range + 10) * dir;
+                    clippedCoords.Add(rayEnd);
                 }
             } //end loop for
            
