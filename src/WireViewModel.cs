@@ -342,7 +342,7 @@ namespace PlannerModel
                 // The stored point is the given one shifted by 20 left and up. For example, a
                 // hotspot at (120,80) is stored as (100,60). Reading this property back gives the
                 // shifted value, so assigning the read value again would shift it twice.
-                this.sourceConnectorHotspot = new System.Windows.Point(value.X - 20, value.Y - 20);
+                this.sourceConnectorHotspot = new Point(value.X - 20, value.Y - 20);
 
                 // The path is rebuilt after the field is set, because ComputeConnectionPoints
                 // reads both stored hotspots.
@@ -360,7 +360,7 @@ namespace PlannerModel
             {
                 // Same 20-unit shift as the source end, so both path ends stay in the same
                 // coordinate frame.
-                this.destConnectorHotspot = new System.Windows.Point(value.X - 20, value.Y - 20);
+                this.destConnectorHotspot = new Point(value.X - 20, value.Y - 20);
 
                 ComputeConnectionPoints();
                 this.UpdateWires();
@@ -463,7 +463,7 @@ namespace PlannerModel
         /// </summary>
         private void ComputeConnectionPoints()
         {
-            PointCollection pts = new System.Windows.Media.PointCollection() { SourceConnectorHotspot };
+            PointCollection pts = new PointCollection() { SourceConnectorHotspot };
 
             //
             // Compute the intermediate 'nodes' of this connection (where the connection turns 90 degrees.
@@ -503,7 +503,7 @@ namespace PlannerModel
             if (this.sourceConnector != null && this.destConnector != null)
             {
                 length = this.GetLength();
-                vector = (Vector)new Point(this.destConnectorHotspot.X, this.destConnectorHotspot.Y) - (Vector)new Point(this.sourceConnectorHotspot.X, this.sourceConnectorHotspot.Y);
+                vector = this.destConnectorHotspot - this.sourceConnectorHotspot;
                 vector.Normalize();
                 Matrix m = Matrix.Identity;
                 Matrix m2 = Matrix.Identity;
@@ -511,16 +511,16 @@ namespace PlannerModel
                 // normals. For direction (1,0), m gives (0,1) and m2 gives (0,-1).
                 m.Rotate(90);
                 m2.Rotate(-90);
-                Vector v2 = vector * m2;
-                Vector v3 = vector * m;
+                Vector wire2Side = vector * m2;
+                Vector wire1Side = vector * m;
 
                 // Each line sits 3 units to one side of the sensor-to-sensor line, so the two
                 // lines are 6 apart. For a horizontal wire, Wire1 sits 3 lower in screen
                 // coordinates and Wire2 sits 3 higher.
-                this.Wire1Start = new System.Windows.Point(this.sourceConnector.ParentSensor.X, this.sourceConnector.ParentSensor.Y) + 3 * v3;
-                this.Wire1End = new System.Windows.Point(this.destConnector.ParentSensor.X, this.destConnector.ParentSensor.Y) + 3 * v3;
-                this.Wire2Start = new System.Windows.Point(this.sourceConnector.ParentSensor.X, this.sourceConnector.ParentSensor.Y) + 3 * v2;
-                this.Wire2End = new System.Windows.Point(this.destConnector.ParentSensor.X, this.destConnector.ParentSensor.Y) + 3 * v2;
+                this.Wire1Start = new Point(this.sourceConnector.ParentSensor.X, this.sourceConnector.ParentSensor.Y) + 3 * wire1Side;
+                this.Wire1End = new Point(this.destConnector.ParentSensor.X, this.destConnector.ParentSensor.Y) + 3 * wire1Side;
+                this.Wire2Start = new Point(this.sourceConnector.ParentSensor.X, this.sourceConnector.ParentSensor.Y) + 3 * wire2Side;
+                this.Wire2End = new Point(this.destConnector.ParentSensor.X, this.destConnector.ParentSensor.Y) + 3 * wire2Side;
             }
         }
         #endregion
