@@ -1029,9 +1029,9 @@ namespace PlannerModel
         void UpdateAddOnSensorsPosition(bool optMG = false, bool optDTS = false, bool optVIB = false)
         {
             // Spacing between icons along the segment. IZ segments use 50 instead of 25.
-            int offSet = 25;
+            int offset = 25;
             if (type == ConnectionType.IZ)
-                offSet = 2 * offSet;
+                offset = 2 * offset;
 
             double length = 0;
             Vector dir = new Vector();
@@ -1051,21 +1051,19 @@ namespace PlannerModel
             this.SegmentMiddle = this.sourceConnector.ParentNode.Location + length / 2 * dir;
             // With offset 25 and middle (50,0) on a horizontal segment, DTS sits at (25,0) and MG
             // at (75,0).
-            Point locationIcon1 = this.segmentMiddle - offSet * dir; //DTS position
-            Point locationIcon2 = this.segmentMiddle + offSet * dir; //MG position
-            Point locationIcon3 = this.segmentMiddle - (offSet / 2) * dir;
-            Point locationIcon4 = this.segmentMiddle + (offSet / 2) * dir;
+            Point dtsLocation = this.segmentMiddle - offset * dir;
+            Point mgLocation = this.segmentMiddle + offset * dir;
 
             if (hasDTS)
             {
-                DTSIconPosX = locationIcon1.X;
-                DTSIconPosY = locationIcon1.Y;
+                DTSIconPosX = dtsLocation.X;
+                DTSIconPosY = dtsLocation.Y;
             }
 
             if (hasMG)
             {
-                MGIconPosX = locationIcon2.X;
-                MGIconPosY = locationIcon2.Y;
+                MGIconPosX = mgLocation.X;
+                MGIconPosY = mgLocation.Y;
             }
 
             if (hasVIB)
@@ -1082,7 +1080,7 @@ namespace PlannerModel
 
             if (type == ConnectionType.IZ) {
                 // The IZ icon is hidden on segments shorter than 50.
-                if (length < offSet)
+                if (length < offset)
                 {
                     ShowIZ = false;
                 }
@@ -1092,7 +1090,7 @@ namespace PlannerModel
 
             // All add-on icons hide together when the segment is too short for them. Two add-ons
             // need 50 units on a wall and 100 on an IZ segment.
-            if (length < addOnCount * offSet) {
+            if (length < addOnCount * offset) {
                 ShowDTS = false;
                 ShowMG = false;
                 ShowVIB = false;
@@ -1115,14 +1113,14 @@ namespace PlannerModel
         public void UpdateDoorPoints(bool optHorMir = false, bool optVertMir = false) {
 
             if (!optHorMir && !optVertMir) {
-                StartingPoint = new Point(sourceConnectorHotspot.X, sourceConnectorHotspot.Y);
-                EndingPoint = new Point(destConnectorHotspot.X, destConnectorHotspot.Y);
+                StartingPoint = sourceConnectorHotspot;
+                EndingPoint = destConnectorHotspot;
             }
 
             direction = endingPoint - startingPoint;
         
 
-            if (optVertMir | optHorMir) {
+            if (optVertMir || optHorMir) {
                 // Negating the angle swaps the side the leaf swings to. 90 becomes -90 and back.
                 this.vertAngle = -vertAngle;
             }
